@@ -393,17 +393,15 @@ public class EditorDataInit
         {
             for (int i = 0; i < levelIdList.Count; i++)
             {
-                if (curID > int.Parse(levelIdList[i]))
+                // The first larger ID is next; above the last wraps to the first.
+                if (curID < int.Parse(levelIdList[i]))
                 {
-                    if (i + 1 >= levelIdList.Count)
-                    {
-                        return int.Parse(levelIdList[0]);
-                    }
-                    else
-                    {
-                        return int.Parse(levelIdList[i + 1]);
-                    }
+                    return int.Parse(levelIdList[i]);
                 }
+            }
+            if (levelIdList.Count > 0)
+            {
+                return int.Parse(levelIdList[0]);
             }
         }
         else

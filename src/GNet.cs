@@ -67,6 +67,7 @@ public class GNet : MonoBehaviour
     IEnumerator Start()
     {
         Instance = this;
+        CreateRSAPems();
         text_Console.text = string.Empty;
         LogList.Clear();
 
@@ -201,6 +202,7 @@ public class GNet : MonoBehaviour
             string abpath = Application.persistentDataPath + "/" + name + ".ab";
             byte[] data = File.ReadAllBytes(abpath);
             LocalFileData.Add(name + ".ab", data);
+            LoadLuaFiles(data);
         }
         else
         {
@@ -250,20 +252,7 @@ public class GNet : MonoBehaviour
                     }
                 }
 
-                AssetBundle bundle = AssetBundle.LoadFromMemory(data);
-                string[] luaNames = bundle.GetAllAssetNames();
-                foreach (string lua in luaNames)
-                {
-                    if (lua.EndsWith(".lua"))
-                    {
-                        string fileName = Path.GetFileName(lua);
-                        if (!LuaFileData.ContainsKey(fileName))
-                        {
-                            LuaFileData.Add(fileName, bundle.LoadAsset<TextAsset>(lua).bytes);
-                        }
-                    }
-                }
-                bundle.Unload(false);
+                LoadLuaFiles(data);
                 data = null;
 
             }
@@ -347,6 +336,24 @@ public class GNet : MonoBehaviour
         }
 
         #endregion
+    }
+
+    private static void LoadLuaFiles(byte[] data)
+    {
+        AssetBundle bundle = AssetBundle.LoadFromMemory(data);
+        string[] luaNames = bundle.GetAllAssetNames();
+        foreach (string lua in luaNames)
+        {
+            if (lua.EndsWith(".lua"))
+            {
+                string fileName = Path.GetFileName(lua);
+                if (!LuaFileData.ContainsKey(fileName))
+                {
+                    LuaFileData.Add(fileName, bundle.LoadAsset<TextAsset>(lua).bytes);
+                }
+            }
+        }
+        bundle.Unload(false);
     }
 
     private IEnumerator InstallApk(string url)

@@ -329,7 +329,7 @@ public class LCC
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         return jo.Call<string>("CopyStr", new object[1] {
-            "甜蜜爱消除"
+            content
         });
     }
 
