@@ -15,7 +15,6 @@ namespace DG.Tweening
 {
     public class Tweener
     {
-        internal Action start;
         internal Action<float> apply;
         internal float duration;
         internal float elapsed;
@@ -46,10 +45,6 @@ namespace DG.Tweening
         {
             foreach (Tweener tween in tweens.ToArray())
             {
-                if (tween.elapsed == 0 && tween.start != null)
-                {
-                    tween.start();
-                }
                 tween.elapsed += Time.deltaTime;
                 float t = tween.duration <= 0 ? 1 : Math.Min(tween.elapsed / tween.duration, 1);
                 tween.apply(t);
@@ -66,10 +61,8 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             Vector3 from = target.localScale;
-            Tweener tween = new Tweener { duration = duration };
-            tween.start = () => from = target.localScale;
-            tween.apply = t => target.localScale = new Vector3(from.x + (endValue.x - from.x) * t, from.y + (endValue.y - from.y) * t, from.z + (endValue.z - from.z) * t);
-            return DOTween.Add(tween);
+            Action<float> apply = t => target.localScale = new Vector3(from.x + (endValue.x - from.x) * t, from.y + (endValue.y - from.y) * t, from.z + (endValue.z - from.z) * t);
+            return DOTween.Add(new Tweener { apply = apply, duration = duration });
         }
     }
 }

@@ -8,11 +8,7 @@ using UnityEngine.Networking;
 
 public enum UniWebViewTransitionEdge
 {
-    None,
-    Top,
-    Left,
-    Bottom,
-    Right
+    None
 }
 
 public class UniWebViewEdgeInsets
@@ -33,7 +29,6 @@ public class UniWebViewEdgeInsets
 
 public class UniWebViewMessage
 {
-    public string rawMessage;
     public string path;
 }
 
@@ -94,7 +89,7 @@ public class UniWebView : MonoBehaviour
     public void ReceiveMessage(string rawMessage)
     {
         string rest = rawMessage.Substring(rawMessage.IndexOf("://", StringComparison.Ordinal) + 3);
-        UniWebViewMessage message = new UniWebViewMessage { rawMessage = rawMessage, path = rest.Split('?')[0] };
+        UniWebViewMessage message = new UniWebViewMessage { path = rest.Split('?')[0] };
         if (OnReceivedMessage != null)
         {
             OnReceivedMessage(this, message);

@@ -29,11 +29,6 @@ namespace UnityEngine
         {
             return new Vector2(v.x, v.y);
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ")";
-        }
     }
 
     public struct Vector3
@@ -57,11 +52,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-        }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
         }
     }
 
@@ -135,8 +125,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Portrait,
-        LandscapeLeft
+        Portrait
     }
 
     public static class Screen

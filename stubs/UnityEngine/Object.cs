@@ -64,11 +64,6 @@ namespace UnityEngine
         {
             return base.GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
     }
 
     public class GameObject : Object

@@ -11,8 +11,7 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24 = 3
     }
 
     public class Texture : Object
@@ -104,10 +103,7 @@ namespace UnityEngine
 
     public enum FontStyle
     {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        Normal
     }
 
     public struct CharacterInfo

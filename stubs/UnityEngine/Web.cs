@@ -78,11 +78,6 @@ namespace UnityEngine
         {
             this.bytes = bytes;
         }
-
-        public string text
-        {
-            get { return Encoding.UTF8.GetString(bytes); }
-        }
     }
 
     public class AssetBundle : Object

@@ -5,8 +5,7 @@ namespace XLua
 {
     public enum GenFlag
     {
-        No,
-        GCOptimize
+        No
     }
 
     public class LuaCallCSharpAttribute : Attribute
