@@ -41,16 +41,24 @@ public static class Program
         }
     }
 
-    static void Editor()
+    /// <summary>Copies Assets/ outside the checkout and points Application.dataPath at the copy.</summary>
+    public static string CopyAssets()
     {
+        string source = Path.Combine(AppContext.BaseDirectory, "Assets");
         string assets = Path.Combine(Path.GetTempPath(), "level-editor-" + Guid.NewGuid().ToString("N"), "Assets");
-        foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Assets"), "*", SearchOption.AllDirectories))
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
         {
-            string target = Path.Combine(assets, Path.GetRelativePath(Path.Combine(AppContext.BaseDirectory, "Assets"), file));
+            string target = Path.Combine(assets, Path.GetRelativePath(source, file));
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(file, target);
         }
         Application.dataPath = assets;
+        return assets;
+    }
+
+    static void Editor()
+    {
+        string assets = CopyAssets();
         Console.WriteLine("Assets copied to " + assets);
 
         EditorDataInit editor = EditorDataInit.Instance;

@@ -8,21 +8,7 @@ using Xunit;
 /// <summary>The level editor's data library, on one copy of Assets/ for the whole run.</summary>
 public class EditorTests : PlayerTest
 {
-    static readonly string Assets = CopyAssets();
-
-    static string CopyAssets()
-    {
-        string source = Path.Combine(System.AppContext.BaseDirectory, "Assets");
-        string target = Path.Combine(TempFolder(), "Assets");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(target, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        Application.dataPath = target;
-        return target;
-    }
+    static readonly string Assets = Program.CopyAssets();
 
     EditorDataInit editor = EditorDataInit.Instance;
 
