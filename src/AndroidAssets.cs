@@ -24,7 +24,9 @@ public class AndroidAssets{
 
     public static bool FileExists(string path)
     {
-        if (GetStream(path) == null) return false;
+        AndroidJavaObject stream = GetStream(path);
+        if (stream == null) return false;
+        stream.Call("close");
         return true;
     }
 
@@ -47,13 +49,21 @@ public class AndroidAssets{
 
         if (stream == null) return null;
 
-        // The buffer is sized from available() and filled by one read call.
-        IntPtr array = AndroidJNI.NewByteArray(stream.Call<int>("available"));
+        // The buffer is sized from available() and filled by read calls until it is full or the
+        // stream ends.
+        int size = stream.Call<int>("available");
+        IntPtr array = AndroidJNI.NewByteArray(size);
 
         AndroidJavaClass InputStream = new AndroidJavaClass("java.io.InputStream");
 
-        IntPtr methodID = AndroidJNIHelper.GetMethodID(InputStream.GetRawClass(), "read", "([B)I");
-        AndroidJNI.CallIntMethod(stream.GetRawObject(), methodID, new jvalue[1] { new jvalue { l = array } });
+        IntPtr methodID = AndroidJNIHelper.GetMethodID(InputStream.GetRawClass(), "read", "([BII)I");
+        int offset = 0;
+        while (offset < size)
+        {
+            int read = AndroidJNI.CallIntMethod(stream.GetRawObject(), methodID, new jvalue[3] { new jvalue { l = array }, new jvalue { i = offset }, new jvalue { i = size - offset } });
+            if (read <= 0) break;
+            offset += read;
+        }
 
         // Copies into a managed array before the JNI local reference is freed.
         byte[] byteArray = AndroidJNI.FromByteArray(array);

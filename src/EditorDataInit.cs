@@ -544,7 +544,7 @@ public class EditorDataInit
             // Must come before SetPropsImage, which looks the ID up in allPropsList.
             allPropsList.Add(role.GetAttribute("ID"), role.GetAttribute("iconid"));
             ballTypeIdList.Add(role.GetAttribute("ID"));
-            allPropsImage.Add(role.GetAttribute("iconid"), SetPropsImage(int.Parse(role.GetAttribute("ID"))));
+            allPropsImage[role.GetAttribute("iconid")] = SetPropsImage(int.Parse(role.GetAttribute("ID")));
             // Finds the entry just added, so the list holds the same Texture object as
             // allPropsImage, which GetPropsID(Texture) needs to match by reference.
             ballTypeImageList.Add(SetPropsImage(int.Parse(role.GetAttribute("ID"))));
@@ -556,7 +556,7 @@ public class EditorDataInit
         {
             allPropsList.Add(role.GetAttribute("ID"), role.GetAttribute("iconid"));
             bgTypeIdList.Add(role.GetAttribute("ID"));
-            allPropsImage.Add(role.GetAttribute("iconid"), SetPropsImage(int.Parse(role.GetAttribute("ID"))));
+            allPropsImage[role.GetAttribute("iconid")] = SetPropsImage(int.Parse(role.GetAttribute("ID")));
             bgTypeImageList.Add(SetPropsImage(int.Parse(role.GetAttribute("ID"))));
         }
         doc.Load(UnityEngine.Application.dataPath + "/LevelEditor/PropsData/border.xml");
@@ -565,7 +565,7 @@ public class EditorDataInit
         {
             allPropsList.Add(role.GetAttribute("ID"), role.GetAttribute("iconid"));
             borderTypeIdList.Add(role.GetAttribute("ID"));
-            allPropsImage.Add(role.GetAttribute("iconid"), SetPropsImage(int.Parse(role.GetAttribute("ID"))));
+            allPropsImage[role.GetAttribute("iconid")] = SetPropsImage(int.Parse(role.GetAttribute("ID")));
             borderTypeImageList.Add(SetPropsImage(int.Parse(role.GetAttribute("ID"))));
         }
         Debug.Log("道具信息表初始化完成");

@@ -63,6 +63,8 @@ public class GNet : MonoBehaviour
     public bool reloginCheckVersion;
     //true 登陆成功;false 游戏没有启动，或者登陆失败
     public bool loginSucess;
+    //会话密钥已收到，在主线程调用onRelogin
+    private bool keyReceived = false;
 
     IEnumerator Start()
     {
@@ -165,8 +167,8 @@ public class GNet : MonoBehaviour
             while (remoteVersionJSON == null)
             {
                 WWW www = new WWW(ABPath + "/version.json" + "?t=" + DateTime.Now.ToString());
-                yield return www.isDone;
-                if (www.isDone)
+                yield return www;
+                if (www.error == null)
                 {
                     remoteVersionJSON = www.text;
                     Debug.Log(remoteVersionJSON);
@@ -358,13 +360,15 @@ public class GNet : MonoBehaviour
 
     private IEnumerator InstallApk(string url)
     {
-		url = url + "_" + vcode+"_"+QDCode + ".apk";
+		url = url + "/_" + vcode+"_"+QDCode + ".apk";
 		SetDebugText("正在下载APK");
 		WWW www = new WWW(url);
+		float lastProgress = 0;
 		while(true)
 		{
 			Debug.Log(www.progress / 1f * 100);
-			SetProgress(www.progress);
+			SetProgress((www.progress - lastProgress) * 100);
+			lastProgress = www.progress;
 			if(www.isDone)
 			{
 				break;
@@ -440,6 +444,11 @@ public class GNet : MonoBehaviour
                 CompareVersion();
             }
         }
+        if (keyReceived)
+        {
+            keyReceived = false;
+            reloginCB();
+        }
         while (msgCB != null)
         {
             if (socketRecvQueue.Count <= 0)
@@ -500,7 +509,7 @@ public class GNet : MonoBehaviour
         }
         tryConnIng = true;
         LCC.key = null;
-        gameserverIndex = UnityEngine.Random.Range(1, GameServer.Length-1);
+        gameserverIndex = UnityEngine.Random.Range(1, GameServer.Length);
         string gs = GameServer[debugMode ? 0 : gameserverIndex];
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         UnityEngine.Debug.Log("gs" + gs);
@@ -520,7 +529,7 @@ public class GNet : MonoBehaviour
                         int recived = 0;
                         while (recived < 2)
                         {
-                            int recv = socket.Receive(buff, recived, 2 - recived, SocketFlags.None);
+                            int recv = socket.Receive(buff, recived, 2 - recived, SocketFlags.None, out SocketError error);
                             if (recv <= 0)
                             {
                                 socket.Close();
@@ -532,7 +541,7 @@ public class GNet : MonoBehaviour
                         ushort len = (ushort)(buff[0] | buff[1] << 8);
                         while (recived < len + 2)
                         {
-                            int recv = socket.Receive(buff, recived, len + 2 - recived, SocketFlags.None);
+                            int recv = socket.Receive(buff, recived, len + 2 - recived, SocketFlags.None, out SocketError error);
                             if (recv <= 0)
                             {
                                 socket.Close();
@@ -555,7 +564,7 @@ public class GNet : MonoBehaviour
                                 Array.Copy(buf, LCC.key, buf.Length);
                                 if (Instance.reloginCB != null)
                                 {
-                                    Instance.reloginCB();
+                                    Instance.keyReceived = true;
                                 }
                             }
                             catch (Exception e)
@@ -712,8 +721,8 @@ public class GNet : MonoBehaviour
             {
                 //Editor
                 WWW www = new WWW(ABPath + "/version.json");
-                yield return www.isDone;
-                if (www.isDone)
+                yield return www;
+                if (www.error == null)
                 {
                     remoteVersionJSON = www.text;
                     Debug.Log(remoteVersionJSON);

@@ -84,6 +84,7 @@ public class JsonManager
             // pretty-printed text with CRLF line endings.
             if (strJson.Contains("levelAreaAnimal\": [\r\n    [ 1, 1 ],\r\n    [ 1, 1 ]"))
             {
+                strJson = strJson.Replace("levelAreaAnimal\": [\r\n    [ 1, 1 ],\r\n    [ 1, 1 ],", "levelAreaAnimal\":[");
                 strJson = strJson.Replace("levelAreaAnimal\": [\r\n    [ 1, 1 ],\r\n    [ 1, 1 ]", "levelAreaAnimal\":[");
             }
 
@@ -91,6 +92,7 @@ public class JsonManager
             // rest of the array.
             if (strJson.Contains("levelAreaAnimal\":[[1100000,1,1],[1100000,1,1]"))
             {
+                strJson = strJson.Replace("levelAreaAnimal\":[[1100000,1,1],[1100000,1,1],", "levelAreaAnimal\":[");
                 strJson = strJson.Replace("levelAreaAnimal\":[[1100000,1,1],[1100000,1,1]", "levelAreaAnimal\":[");
             }
 

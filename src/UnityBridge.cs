@@ -23,13 +23,13 @@ public class UnityBridge : MonoBehaviour
     public float OffsetX=80;
 
     void Awake() {
-        Instance=this;
         if (extra)
         {
             Destroy(this.gameObject);
         }
         else
         {
+            Instance=this;
             extra=true;
             //在切换场景时也保留该对象
             DontDestroyOnLoad(this.gameObject);
@@ -173,11 +173,11 @@ public class UnityBridge : MonoBehaviour
         name = name.Replace(@":", "_");
         string imgPath=Path.Combine(Application.persistentDataPath, name + ".jpg");
         // With pivot (0.5, 0.5) and sizeDelta 200×100, these points are (±100, ±50) around the
-        // pivot.
+        // pivot; the far corners lie at size × (1 - pivot).
         Vector3 pos1 = UIRect.gameObject.transform.TransformPoint((-UIRect.sizeDelta.x * UIRect.pivot.x), (-UIRect.sizeDelta.y * UIRect.pivot.y), 0);
-        Vector3 pos2 = UIRect.gameObject.transform.TransformPoint((-UIRect.sizeDelta.x * UIRect.pivot.x), (UIRect.sizeDelta.y * UIRect.pivot.y), 0);
-        Vector3 pos3 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * UIRect.pivot.x), (-UIRect.sizeDelta.y * UIRect.pivot.y), 0);
-        Vector3 pos4 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * UIRect.pivot.x), (UIRect.sizeDelta.y * UIRect.pivot.y), 0);
+        Vector3 pos2 = UIRect.gameObject.transform.TransformPoint((-UIRect.sizeDelta.x * UIRect.pivot.x), (UIRect.sizeDelta.y * (1 - UIRect.pivot.y)), 0);
+        Vector3 pos3 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * (1 - UIRect.pivot.x)), (-UIRect.sizeDelta.y * UIRect.pivot.y), 0);
+        Vector3 pos4 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * (1 - UIRect.pivot.x)), (UIRect.sizeDelta.y * (1 - UIRect.pivot.y)), 0);
       
         Vector3 vect1 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos1);
         Vector3 vect2 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos2);
@@ -196,6 +196,7 @@ public class UnityBridge : MonoBehaviour
         tex.ReadPixels(new Rect((int)targetRect.x, (int)targetRect.y, (int)targetRect.width, (int)targetRect.height), 0, 0);
         tex.Apply();
         byte[] bytes = tex.EncodeToPNG();
+        Destroy(tex);
         File.WriteAllBytes(imgPath, bytes);
         AndroidJavaClass jClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jObject = jClass.GetStatic<AndroidJavaObject>("currentActivity");
@@ -215,6 +216,7 @@ public class UnityBridge : MonoBehaviour
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0, false);
         tex.Apply();
         File.WriteAllBytes(imgPath, tex.EncodeToJPG());
+        Destroy(tex);
         // The rect is hidden only after the pixels are read, so it appears in the image.
         if (rect!=null)
         {

@@ -1,7 +1,10 @@
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using LightJson;
 using Servers;
 using UnityEngine;
@@ -88,6 +91,7 @@ public class ClientTests : PlayerTest
             Boot(versions, ClosedPort(), true);
             Assert.Equal(1, versions.Requests.Count(path => path == "/lua.ab"));
             WaitFor(() => Logged("onMainLuaMessage {\"answer\":\"ping\"}"));
+            Assert.Equal(1, versions.Requests.Count(path => path == "/version.json"));
         }
     }
 
@@ -118,6 +122,7 @@ public class ClientTests : PlayerTest
         {
             Boot(versions, game.Address);
             WaitFor(() => Logged("onNetMessageIn {\"cmd\":\"hello\"}"));
+            Assert.True(Logged("onRelogin"));
             Assert.StartsWith("-----BEGIN PUBLIC KEY-----", game.ClientKeys[0]);
             Assert.Equal(game.SessionKeys[0], LCC.key);
             Assert.Equal(new string[] { "{\"cmd\":\"hello\"}" }, game.Received);
@@ -138,12 +143,24 @@ public class ClientTests : PlayerTest
     {
         using (VersionServer versions = Versions())
         {
-            Boot(versions, ClosedPort());
+            GNet gnet = Boot(versions, ClosedPort());
             int attempts = LoggedCount(line => line.StartsWith("gs"));
             Engine.RunFrames(180);
             Assert.True(LoggedCount(line => line.StartsWith("gs")) >= attempts + 2);
             Assert.False(LCC.NetConnected());
             Assert.True(Logged("loadingview update 180"));
+
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            gnet.GameServer[0] = listener.LocalEndpoint.ToString();
+            Task<Socket> accepted = listener.AcceptSocketAsync();
+            WaitFor(() => accepted.IsCompleted);
+            Socket client = GNet.socket;
+            accepted.Result.Receive(new byte[2]);
+            accepted.Result.LingerState = new LingerOption(true, 0);
+            accepted.Result.Close();
+            Assert.True(SpinWait.SpinUntil(() => client.SafeHandle.IsClosed, 5000));
+            listener.Stop();
         }
     }
 }

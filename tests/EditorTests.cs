@@ -59,6 +59,12 @@ public class EditorTests : PlayerTest
         Assert.Equal(64, editor.SetOtherImage("bg_grass").height);
         Assert.Null(editor.SetOtherImage("nothing"));
         Assert.Null(editor.GetImageLoadByIO("nothing"));
+
+        Program.CopyAssets();
+        File.WriteAllText(Application.dataPath + "/LevelEditor/PropsData/border.xml", "<Root><Props ID=\"301\" iconid=\"border_wood\" /><Props ID=\"303\" iconid=\"border_wood\" /></Root>");
+        editor.RefreshData();
+        Assert.Same(editor.SetPropsImage(301), editor.SetPropsImage(303));
+        Assert.Equal(PropsType.BorderType, editor.GetPropsType(303));
     }
 
     [Fact]
@@ -118,12 +124,14 @@ public class EditorTests : PlayerTest
         Assert.Null(JsonManager.Instance.ReadJsonWithPre<LevelInfo>(folder + "1003"));
 
         string portals = "[" + string.Join(",", new string[49].Select(x => "[]")) + "]";
-        File.WriteAllText(folder + "1.json", "{\"levelID\":1,\"levelAreaAnimal\": [\r\n    [ 1, 1 ],\r\n    [ 1, 1 ]\r\n  ]}");
+        File.WriteAllText(folder + "1.json", "{\"levelID\":1,\"levelAreaAnimal\": [\r\n    [ 1, 1 ],\r\n    [ 1, 1 ],\r\n    {\"finfo\":\"2\"}\r\n  ]}");
         File.WriteAllText(folder + "2.json", "{\"levelID\":2,\"levelAreaAnimal\":[[1100000,1,1],[1100000,1,1]],\"levelPortal\":" + portals + "}");
-        Assert.Empty(JsonManager.Instance.ReadJsonWithPre<LevelInfo>(folder + "1").levelAreaAnimal);
+        File.WriteAllText(folder + "3.json", "{\"levelID\":3,\"levelAreaAnimal\":[[1100000,1,1],[1100000,1,1],{\"finfo\":\"3\"}]}");
+        Assert.Equal("2", JsonManager.Instance.ReadJsonWithPre<LevelInfo>(folder + "1").levelAreaAnimal.Single().finfo);
         LevelInfo legacy = JsonManager.Instance.ReadJsonWithPre<LevelInfo>(folder + "2");
         Assert.Empty(legacy.levelAreaAnimal);
         Assert.Empty(legacy.levelPortal);
+        Assert.Equal("3", JsonManager.Instance.ReadJsonWithPre<LevelInfo>(folder + "3").levelAreaAnimal.Single().finfo);
     }
 
     [Fact]

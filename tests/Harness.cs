@@ -58,6 +58,7 @@ public abstract class PlayerTest : IDisposable
             object collection = typeof(GNet).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             collection.GetType().GetMethod("Clear").Invoke(collection, null);
         }
+        typeof(UnityBridge).GetField("extra", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         AndroidDevice.Calls.Clear();
         lock (Log)
         {

@@ -81,7 +81,8 @@ public class PlatformTests : PlayerTest
     [Fact]
     public void SignInPaymentAndNotchReachTheActivity()
     {
-        Bridge().ScreenAdaptation("120");
+        UnityBridge bridge = Bridge();
+        bridge.ScreenAdaptation("120");
         Assert.Equal(80, LCC.NotchSize);
         LCC.ThirdLogin("WX");
         LCC.ThirdLogin("QQ");
@@ -90,6 +91,9 @@ public class PlatformTests : PlayerTest
         LCC.ThirdPay("ALIPAY", "{\"id\":2}");
         LCC.ThirdPay("APPLE", "{\"id\":3}");
         Assert.Equal(new string[] { "ScreenAdaptation", "weiLogin", "QQLogin", "weChatPay|{\"id\":1}", "AliPay|{\"id\":2}" }, AndroidDevice.Calls);
+        Bridge();
+        Engine.Frame();
+        Assert.Same(bridge, UnityBridge.Instance);
     }
 
     [Fact]
@@ -116,6 +120,11 @@ public class PlatformTests : PlayerTest
         RectTransform rect = new GameObject("Panel").AddComponent<RectTransform>();
         rect.sizeDelta = new Vector2(200, 100);
         rect.position = new Vector3(300, 400, 0);
+        LCC.ShareTexture("x", 0, rect);
+        Engine.Frame();
+        Assert.Equal(new int[] { 200, 100 }, ImageSize(LastShare().Split('|')[6]));
+        rect.pivot = Vector2.zero;
+        AndroidDevice.Calls.Clear();
         LCC.ShareTexture("x", 0, rect);
         Engine.Frame();
         Assert.Equal(new int[] { 200, 100 }, ImageSize(LastShare().Split('|')[6]));

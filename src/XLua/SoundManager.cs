@@ -164,6 +164,7 @@ namespace XLua{
                 }
                 AssetBundle bundle = obj as AssetBundle;
                 AudioClip clip = bundle.LoadAsset<AudioClip>(assetName);
+                bundle.Unload(false);
                 cb(clip);
             }));
         }
@@ -178,6 +179,7 @@ namespace XLua{
                 if (request.error != null)
                 {
                     Debug.LogError(request.error);
+                    cb(null);
                 }
                 else
                 {

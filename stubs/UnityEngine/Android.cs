@@ -55,8 +55,7 @@ namespace UnityEngine
                 case "available":
                     return (int)(stream.Length - stream.Position);
                 case "read":
-                    byte[] buffer = (byte[])args[0];
-                    int n = stream.Read(buffer, 0, buffer.Length);
+                    int n = stream.Read((byte[])args[0], (int)args[1], (int)args[2]);
                     return n > 0 ? n : -1;
                 default:
                     stream.Dispose();
@@ -68,6 +67,7 @@ namespace UnityEngine
     public struct jvalue
     {
         public IntPtr l;
+        public int i;
     }
 
     /// <summary>A Java object: a function taking a method name and its arguments.</summary>
@@ -172,7 +172,7 @@ namespace UnityEngine
         public static int CallIntMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
         {
             Func<string, object[], object> peer = (Func<string, object[], object>)AndroidJavaObject.FromHandle(obj);
-            object[] values = Array.ConvertAll(args, a => AndroidJavaObject.FromHandle(a.l));
+            object[] values = Array.ConvertAll(args, a => a.l != IntPtr.Zero ? AndroidJavaObject.FromHandle(a.l) : a.i);
             return (int)peer((string)AndroidJavaObject.FromHandle(methodID), values);
         }
 
