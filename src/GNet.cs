@@ -210,7 +210,7 @@ public class GNet : MonoBehaviour
         {
             for (int i = 0; i < LocalFileMD5.Count; i++)
             {
-                SetProgress((float)100 / LocalFileMD5.Count);
+                SetProgress(100f / LocalFileMD5.Count);
                 string name = new List<string>(LocalFileMD5.Keys)[i];
                 string abpath = Application.persistentDataPath + "/" + name;
                 byte[] data = null;
@@ -310,11 +310,11 @@ public class GNet : MonoBehaviour
             return luaCode;
         });
         luaMainEnv.DoString("require 'loadingview'", "chunk", null);
-        startDelegate start = luaMainEnv.Global.Get<startDelegate>("start");
-        updateDelegate update = luaMainEnv.Global.Get<updateDelegate>("update");
-        reloginDelegate relogin = luaMainEnv.Global.Get<reloginDelegate>("onRelogin");
-        onNetMessageDelegate onNetMsg = luaMainEnv.Global.Get<onNetMessageDelegate>("onNetMessageIn");
-        onLuaMessageDelegate onMainLua = luaMainEnv.Global.Get<onLuaMessageDelegate>("onMainLuaMessage");
+        startCB = luaMainEnv.Global.Get<startDelegate>("start");
+        updateCB = luaMainEnv.Global.Get<updateDelegate>("update");
+        reloginCB = luaMainEnv.Global.Get<reloginDelegate>("onRelogin");
+        msgCB = luaMainEnv.Global.Get<onNetMessageDelegate>("onNetMessageIn");
+        mainLuaCB = luaMainEnv.Global.Get<onLuaMessageDelegate>("onMainLuaMessage");
 
         bridgeToLua = luaMainEnv.Global.Get<onBridgeToLua>("CallBridgeMethod");
         quitCB = luaMainEnv.Global.Get<onApplicationQuit>("onApplicationQuit");
@@ -322,12 +322,6 @@ public class GNet : MonoBehaviour
         focusCB = luaMainEnv.Global.Get<ApplicationFocus>("onApplicationFocus");
         reloginDiffVersion = luaMainEnv.Global.Get<LuaFunction>("reloginDiffVersion");
 
-        
-        startCB = start;
-        updateCB = update;
-        reloginCB = relogin;
-        msgCB = onNetMsg;
-        mainLuaCB = onMainLua;
         if (startCB != null)
         {
             startCB();
@@ -366,7 +360,7 @@ public class GNet : MonoBehaviour
 		float lastProgress = 0;
 		while(true)
 		{
-			Debug.Log(www.progress / 1f * 100);
+			Debug.Log(www.progress * 100);
 			SetProgress((www.progress - lastProgress) * 100);
 			lastProgress = www.progress;
 			if(www.isDone)
@@ -605,7 +599,7 @@ public class GNet : MonoBehaviour
                             }
                             catch (Exception e)
                             {
-                                Debug.LogError(len.ToString() + " == " + e.ToString()); ;
+                                Debug.LogError(len.ToString() + " == " + e.ToString());
                             }
                         }
                     }
@@ -626,9 +620,7 @@ public class GNet : MonoBehaviour
         }
         this.image_progress.fillAmount += n / 100f;
 
-        Vector3 ve = Effect.transform.localPosition;
-        ve.x = n / 100f * 650;
-        Effect.transform.localPosition += new Vector3(ve.x, 0, 0);
+        Effect.transform.localPosition += new Vector3(n / 100f * 650, 0, 0);
     }
 
     void SetDebugText(string str)
