@@ -172,16 +172,12 @@ public class UnityBridge : MonoBehaviour
         name = name.Replace(@" ", "_");
         name = name.Replace(@":", "_");
         string imgPath=Path.Combine(Application.persistentDataPath, name + ".jpg");
-        // With pivot (0.5, 0.5) and sizeDelta 200×100, these points are (±100, ±50) around the
-        // pivot; the far corners lie at size × (1 - pivot).
+        // With pivot (0.5, 0.5) and sizeDelta 200×100, these corners are (-100, -50) and (100, 50)
+        // around the pivot; the far corner lies at size × (1 - pivot).
         Vector3 pos1 = UIRect.gameObject.transform.TransformPoint((-UIRect.sizeDelta.x * UIRect.pivot.x), (-UIRect.sizeDelta.y * UIRect.pivot.y), 0);
-        Vector3 pos2 = UIRect.gameObject.transform.TransformPoint((-UIRect.sizeDelta.x * UIRect.pivot.x), (UIRect.sizeDelta.y * (1 - UIRect.pivot.y)), 0);
-        Vector3 pos3 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * (1 - UIRect.pivot.x)), (-UIRect.sizeDelta.y * UIRect.pivot.y), 0);
         Vector3 pos4 = UIRect.gameObject.transform.TransformPoint((UIRect.sizeDelta.x * (1 - UIRect.pivot.x)), (UIRect.sizeDelta.y * (1 - UIRect.pivot.y)), 0);
       
         Vector3 vect1 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos1);
-        Vector3 vect2 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos2);
-        Vector3 vect3 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos3);
         Vector3 vect4 = RectTransformUtility.WorldToScreenPoint(Camera.main, pos4);
 
         // pos1 and pos4 give the bottom-left corner and the size in screen pixels. Screen y starts
@@ -192,8 +188,8 @@ public class UnityBridge : MonoBehaviour
         int height = Mathf.FloorToInt(vect4.y - vect1.y);
 
         Rect targetRect= new Rect(x, y, width, height);
-        Texture2D tex = new Texture2D((int)targetRect.width, (int)targetRect.height, TextureFormat.RGB24, false);
-        tex.ReadPixels(new Rect((int)targetRect.x, (int)targetRect.y, (int)targetRect.width, (int)targetRect.height), 0, 0);
+        Texture2D tex = new Texture2D(width, height, TextureFormat.RGB24, false);
+        tex.ReadPixels(targetRect, 0, 0);
         tex.Apply();
         byte[] bytes = tex.EncodeToPNG();
         Destroy(tex);
