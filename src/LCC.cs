@@ -303,7 +303,6 @@ public class LCC
         Font myFont = tex.font; 
         myFont.RequestCharactersInTexture(message, tex.fontSize, tex.fontStyle);
         UnityEngine.CharacterInfo characterInfo;
-		characterInfo = new CharacterInfo();
         char[] arr = message.ToCharArray();
         foreach (char c in arr)
         {
